@@ -1,0 +1,420 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Windows.Forms;
+using ComponentFactory.Krypton.Navigator;
+using ComponentFactory.Krypton.Toolkit;
+using Microsoft.WindowsAPICodePack.Taskbar;
+using VXNFramework.Async;
+using VXNFramework.Controls.FormBasis.Dialog;
+using VXNFramework.Controls.FormBasis.Graph;
+using VXNFramework.Controls.FormBasis.Panel;
+using VXNFramework.Graphic;
+using VXNFramework.Threads;
+using VXNFramework.Utilities;
+
+namespace BPGPconv
+{
+    public partial class BPGconvForm : KryptonForm
+    {
+        private void ConvertFile(ConversionJob job)
+        {
+            ActionContext context = new ActionContext();
+            context.Form = this;
+            // job.Size is the grid row used later to read the original size.
+            context.RowIndex = job.Size;
+            String srcPath = job.Label;
+
+            // IsRunning works as the stop flag here: the navigator button sets it to true to
+            // request a stop, and StartBatch clears it. Jobs that start after a stop request are
+            // only marked canceled.
+            if (IsRunning)
+            {
+                VXNAsync.Invoker(this, new Action(context.ShowCanceled));
+                return;
+            }
+
+            if (!File.Exists(srcPath))
+            {
+                VXNAsync.Invoker(this, new Action(context.ShowFileNotFound));
+                return;
+            }
+
+            // In SameFolder mode, OutputFolder is set again for every file, so each result lands
+            // beside its source.
+            if (SaveTo == Config.SaveToType.SameFolder)
+            {
+                OutputFolder = Path.GetDirectoryName(srcPath);
+            }
+
+            VXNAsync.Invoker(this, new Action(context.ShowConverting));
+
+            using (Process process = new Process())
+            {
+                String tempBpgPath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(), Path.GetRandomFileName());
+                tempBpgPath = Path.ChangeExtension(tempBpgPath, App.ResourceLoader.LookupString(27276));
+                String decodedPath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(), App.ResourceLoader.LookupString(27272) + Path.GetRandomFileName());
+                // The decoder reads a randomly named temp copy, never the source. The copy is
+                // deleted only after a successful move.
+                File.Copy(srcPath, tempBpgPath, true);
+
+                String outPath = Path.Combine(OutputFolder, Path.GetFileName(srcPath));
+
+                // 名前にPrefix・Sufixを付ける
+                if (UseSuffix || UsePrefix)
+                {
+                    String dir = Path.GetDirectoryName(outPath);
+                    String name = Path.GetFileNameWithoutExtension(outPath);
+                    String ext = Path.GetExtension(outPath);
+                    if (UsePrefix)
+                    {
+                        name = PrefixText + name;
+                    }
+                    if (UseSuffix)
+                    {
+                        name += SuffixText;
+                    }
+                    outPath = Path.Combine(dir, name + ext);
+                }
+
+                // Duplicate-name renaming is serialized under FileLock, so parallel jobs do not
+                // compute their target names at the same time.
+                lock (FileLock)
+                {
+                    outPath = VXNFileUtil.FileDupReName(outPath);
+                }
+
+                process.StartInfo.FileName = App.ResourceLoader.LookupString(27678);
+                process.StartInfo.Arguments += App.ResourceLoader.LookupString(27745) + decodedPath + App.ResourceLoader.LookupString(27748);
+                if (OutputFormat == Config.FormatType.PNG)
+                {
+                    if (ColorDepth == Config.BitDepth.Bit8)
+                    {
+                        process.StartInfo.Arguments += App.ResourceLoader.LookupString(28073);
+                    }
+                    else if (ColorDepth == Config.BitDepth.Bit16)
+                    {
+                        process.StartInfo.Arguments += App.ResourceLoader.LookupString(27651);
+                    }
+                }
+                process.StartInfo.Arguments += App.ResourceLoader.LookupString(27770) + tempBpgPath + App.ResourceLoader.LookupString(27748);
+
+                switch (OutputFormat)
+                {
+                    case Config.FormatType.JPEG:
+                        outPath = Path.ChangeExtension(outPath, App.ResourceLoader.LookupString(27656));
+                        break;
+                    case Config.FormatType.PNG:
+                        outPath = Path.ChangeExtension(outPath, App.ResourceLoader.LookupString(27700));
+                        break;
+                    case Config.FormatType.GIF:
+                        outPath = Path.ChangeExtension(outPath, App.ResourceLoader.LookupString(27696));
+                        break;
+                    case Config.FormatType.TIFF:
+                        outPath = Path.ChangeExtension(outPath, App.ResourceLoader.LookupString(27708));
+                        break;
+                    case Config.FormatType.BMP:
+                        outPath = Path.ChangeExtension(outPath, App.ResourceLoader.LookupString(27704));
+                        break;
+                    default:
+                        outPath = Path.ChangeExtension(outPath, App.ResourceLoader.LookupString(27700));
+                        break;
+                }
+
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardError = true;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardInput = false;
+                process.Start();
+                // Standard error is read to the end before WaitForExit, so the decoder cannot
+                // stall on a full pipe while this thread waits for it to exit.
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Int32 exitCode = process.ExitCode;
+                process.Close();
+
+                // Only a positive exit code counts as a decode failure. Zero and negative codes go
+                // on to the output-file check.
+                if (exitCode > 0)
+                {
+                    VXNAsync.Invoker(this, new Action(context.ShowDecodeError));
+                    return;
+                }
+
+                // JPEG, GIF, BMP and TIFF are re-encoded from the decoder output into a new temp
+                // file. PNG and any other format move the decoder output as it is.
+                switch (OutputFormat)
+                {
+                    case Config.FormatType.JPEG:
+                        String jpegPath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(), App.ResourceLoader.LookupString(27684) + Path.GetRandomFileName());
+                        // Disposing the Bitmap releases its lock on the decoded file.
+                        using (Bitmap bitmap = new Bitmap(decodedPath))
+                        {
+                            EncoderParameters encoderParams = new EncoderParameters(1);
+                            // The GDI+ quality parameter takes a long, so JpegLevel is cast to
+                            // one.
+                            EncoderParameter qualityParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Config.Instance.JpegLevel);
+                            encoderParams.Param[0] = qualityParam;
+                            ImageCodecInfo codecInfo = VXNImageUtil.GetEncoderInfo(App.ResourceLoader.LookupString(27680));
+                            bitmap.Save(jpegPath, codecInfo, encoderParams);
+                        }
+                        decodedPath = jpegPath;
+                        break;
+                    case Config.FormatType.GIF:
+                        String gifPath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(), App.ResourceLoader.LookupString(27684) + Path.GetRandomFileName());
+                        using (Bitmap bitmap = new Bitmap(decodedPath))
+                        {
+                            bitmap.Save(gifPath, ImageFormat.Gif);
+                        }
+                        decodedPath = gifPath;
+                        break;
+                    case Config.FormatType.BMP:
+                        String bmpPath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(), App.ResourceLoader.LookupString(27684) + Path.GetRandomFileName());
+                        using (Bitmap bitmap = new Bitmap(decodedPath))
+                        {
+                            bitmap.Save(bmpPath, ImageFormat.Bmp);
+                        }
+                        decodedPath = bmpPath;
+                        break;
+                    case Config.FormatType.TIFF:
+                        String tiffPath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(), App.ResourceLoader.LookupString(27684) + Path.GetRandomFileName());
+                        using (Bitmap bitmap = new Bitmap(decodedPath))
+                        {
+                            bitmap.Save(tiffPath, ImageFormat.Tiff);
+                        }
+                        decodedPath = tiffPath;
+                        break;
+                }
+
+                // The decoder can exit without error and still leave no file. That case is
+                // reported as missing output.
+                if (File.Exists(decodedPath))
+                {
+                    ProgressTracker tracker = new ProgressTracker();
+                    tracker.Context = context;
+                    try
+                    {
+                        // Any existing file at the final path is replaced.
+                        if (File.Exists(outPath))
+                        {
+                            File.Delete(outPath);
+                        }
+                        File.Move(decodedPath, outPath);
+                    }
+                    catch (Exception)
+                    {
+                        VXNAsync.Invoker(this, new Action(context.ShowMoveError));
+                        return;
+                    }
+
+                    FileInfo outInfo = new FileInfo(outPath);
+                    tracker.NewSize = outInfo.Length;
+                    // The original size comes from column 1 of the job's row. The ratio is new
+                    // size / original size times a table factor, so 50000 / 200000 gives 0.25
+                    // times that factor. An original size of zero gives Infinity or NaN, not an
+                    // exception.
+                    Int64 orgSize = (Int64)FileGrid[1, context.RowIndex].Value;
+                    tracker.Ratio = (Double)tracker.NewSize / (Double)orgSize * App.DataTables.GetDouble(1);
+                    VXNAsync.Invoker(this, new Action(tracker.ShowResult));
+                    try
+                    {
+                        File.Delete(tempBpgPath);
+                    }
+                    catch (Exception)
+                    {
+                        VXNAsync.Invoker(this, new Action(context.ShowTempDeleteError));
+                    }
+                }
+                else
+                {
+                    VXNAsync.Invoker(this, new Action(context.ShowOutputMissing));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Settings are copied from Config once at the start, so changes made during the batch do
+        /// not affect jobs that are running. Nothing happens when the grid has no rows.
+        /// </summary>
+        private void StartBatch()
+        {
+            try
+            {
+                if (FileGrid.RowCount < 1)
+                {
+                    return;
+                }
+
+                VXNAsync.Invoker(this, new Action(PrepareBatchUi));
+
+                // Clears any stop request left from an earlier run.
+                IsRunning = false;
+                ProcessedCount = 0;
+                TotalFileCount = FileGrid.Rows.Count;
+                ProgressPie.CurrentValue = 0;
+                ProgressPie.PieForeColor = AccentColor;
+                ProgressPie.AlertColor = AccentColor;
+                SetTaskProgressValue(ProgressPie.CurrentValue, ProgressPie.Maximum);
+
+                SaveTo = Config.Instance.SaveTo;
+                UsePrefix = Config.Instance.UsePrefix;
+                UseSuffix = Config.Instance.UseSufix;
+                SuffixText = Config.Instance.SufixText;
+                PrefixText = Config.Instance.PrefixText;
+                OutputFormat = Config.Instance.ImageFormat;
+                ColorDepth = Config.Instance.ColorDepthForDec;
+
+                Config.SaveToType saveTo = Config.Instance.SaveTo;
+                switch (saveTo)
+                {
+                    // The desktop folder name is made unique first, so earlier results are not
+                    // mixed into it.
+                    case Config.SaveToType.Desktop:
+                        OutputFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), App.ResourceLoader.LookupString(27861));
+                        OutputFolder = VXNFileUtil.DirectoryDupReName(OutputFolder);
+                        if (!Directory.Exists(OutputFolder))
+                        {
+                            Directory.CreateDirectory(OutputFolder);
+                        }
+                        break;
+                    case Config.SaveToType.Choose:
+                        {
+                            VXNFolderSelectDialog dialog = new VXNFolderSelectDialog();
+                            dialog.Title = App.ResourceLoader.LookupString(27268);
+                            dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                            // Cancelling the folder dialog resets the UI and starts nothing.
+                            if (dialog.ShowDialog(IntPtr.Zero))
+                            {
+                                OutputFolder = dialog.FileName;
+                            }
+                            else
+                            {
+                                VXNAsync.Invoker(this, new Action(CancelBatchUi));
+                                return;
+                            }
+                        }
+                        break;
+                }
+
+                // The taskbar shows indeterminate progress until the first job reports.
+                SetTaskProgressState(TaskbarProgressBarState.Indeterminate);
+                VXNAsync.Invoker(this, new Action(ShowBatchRunning));
+                VXNAsync.AsyncExecuter(new Action(ExecuteBatch));
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs when all jobs are done or stopped. The handlers are removed so that the next batch,
+        /// which subscribes again, does not get duplicate calls.
+        /// </summary>
+        private void OnProcessCompleted(object sender, EventArgs e)
+        {
+            BatchState state = new BatchState();
+            state.Form = this;
+            KeepMenuOpen = false;
+            Processor.AfterProcess -= new EventHandler<VXNParallelProcessor<ConversionJob>.ProcessEventArg>(OnItemProcessed);
+            Processor.BeforeProcess -= new EventHandler<VXNParallelProcessor<ConversionJob>.ProcessEventArg>(OnBeforeProcess2);
+            Processor.ThreadCompleted -= new EventHandler(OnProcessCompleted);
+
+            // Invoke throws when the window handle does not exist yet or has been destroyed, so
+            // the refresh is skipped in that case.
+            if (IsHandleCreated)
+            {
+                Invoke(new MethodInvoker(RefreshAfterCompletion));
+            }
+
+            SetTaskProgressState(TaskbarProgressBarState.NoProgress);
+
+            // After a stop request, the aborted message is shown and the final state run is
+            // skipped.
+            if (IsRunning)
+            {
+                VXNAsync.Invoker(this, new Action(ShowAborted));
+                return;
+            }
+
+            state.CompletedCount = 0;
+            state.ErrorCount = 0;
+            UpdatePathOnUi(App.ResourceLoader.LookupString(27756));
+            VXNAsync.AsyncExecuter(new Action(state.Run));
+        }
+
+        private void OnBeforeProcess2(object sender, VXNParallelProcessor<ConversionJob>.ProcessEventArg e)
+        {
+        }
+
+        /// <summary>
+        /// Called once per finished job. The row index is e.item.Size reduced by one, but only when
+        /// the result stays above zero. For example, 5 becomes 4, while 1 stays 1 and 0 stays 0.
+        /// </summary>
+        private void OnItemProcessed(object sender, VXNParallelProcessor<ConversionJob>.ProcessEventArg e)
+        {
+            ProgressState state = new ProgressState();
+            state.Form = this;
+            ProcessedCount += 1;
+            ProgressPie.CurrentValue = ProcessedCount;
+            SetTaskProgressValue(ProgressPie.CurrentValue, ProgressPie.Maximum);
+            UpdatePathOnUi(ReportTitle + App.ResourceLoader.LookupString(27671) + ProcessedCount + App.ResourceLoader.LookupString(27667) + TotalFileCount + App.ResourceLoader.LookupString(27677));
+            state.RowIndex = e.item.Size;
+            if (state.RowIndex - 1 > 0)
+            {
+                state.RowIndex = state.RowIndex - 1;
+            }
+            VXNAsync.Invoker(this, new Action(state.UpdateRow));
+        }
+
+        /// <summary>
+        /// Tab 0 runs the single conversion, and any other tab runs the batch. While processing is
+        /// active (KeepMenuOpen), the same action requests a stop instead. An open side menu is
+        /// hidden first, and the work starts from its callback.
+        /// </summary>
+        private void OnNavigatorSelected(object sender, EventArgs e)
+        {
+            if (Navigator.SelectedIndex == 0)
+            {
+                if (KeepMenuOpen)
+                {
+                    IsRunning = true;
+                    VXNAsync.Invoker(this, new Action(ShowStopRequested));
+                    return;
+                }
+                if (SideMenu.IsMenuShown)
+                {
+                    SideMenu.HideMenu2(new Action(RunConversionAfterMenu));
+                    return;
+                }
+                RunConversion();
+            }
+            else
+            {
+                if (KeepMenuOpen)
+                {
+                    IsRunning = true;
+                    VXNAsync.Invoker(this, new Action(ShowBatchStopRequested));
+                    return;
+                }
+                if (SideMenu.IsMenuShown)
+                {
+                    SideMenu.HideMenu2(new Action(StartBatchAfterMenu));
+                    return;
+                }
+                StartBatch();
+            }
+        }
+
+        private void OnFileDrop(object sender, DragEventArgs e)
+        {
+            // Only file-drop data is handled, and other dragged content is ignored.
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                StartFileProcessing((string[])e.Data.GetData(DataFormats.FileDrop));
+            }
+        }
+    }
+}
