@@ -40,7 +40,7 @@ namespace BPGPconv {
 
 			//元ファイルのフォルダへ保存
 			var saveFolder = OutputFolder;
-			if (SaveTo == Config.SaveToType.ChoiceFolder) {
+			if (SaveTo == Config.SaveToType.SameLocation) {
 				saveFolder = Path.GetDirectoryName(path);
 				OutputFolder = saveFolder;
 			}
@@ -213,8 +213,9 @@ namespace BPGPconv {
 			batchProcessor.ThreadCompleted -= OnThreadCompleted;
 			if (this.IsHandleCreated) {
 				this.Invoke((MethodInvoker)delegate() {
-					btnCompress.Enabled = true;
-					kryptonPage3.TextTitle = (string)PageMsg_Result;
+					convertButton.Enabled = true;
+					clearButton.EnabledButton = true;
+					generalPage.TextTitle = Messages.LocalizedMessage07();
 				});
 			}
 			SetTaskProgressState(TaskbarProgressBarState.NoProgress);
@@ -232,7 +233,7 @@ namespace BPGPconv {
 			//完了通知
 			VXNAsync.AsyncExecuter(() => {
 				VXNAsync.Invoker(this, () => {
-					Messageボックスinput((string)PageMsg_Finished, (string)PageMsg_Result, q: false);
+					Messageボックスinput(Messages.LocalizedMessage08(), Messages.LocalizedMessage07(), q: false);
 				});
 			});
 		}

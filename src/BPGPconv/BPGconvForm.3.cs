@@ -44,7 +44,7 @@ namespace BPGPconv
 
             // In SameFolder mode, OutputFolder is set again for every file, so each result lands
             // beside its source.
-            if (SaveTo == Config.SaveToType.SameFolder)
+            if (SaveTo == Config.SaveToType.SameLocation)
             {
                 OutputFolder = Path.GetDirectoryName(srcPath);
             }
@@ -90,11 +90,11 @@ namespace BPGPconv
                 process.StartInfo.Arguments += App.ResourceLoader.LookupString(27745) + decodedPath + App.ResourceLoader.LookupString(27748);
                 if (OutputFormat == Config.FormatType.PNG)
                 {
-                    if (ColorDepth == Config.BitDepth.Bit8)
+                    if (ColorDepth == Config.BitDepth.B8)
                     {
                         process.StartInfo.Arguments += App.ResourceLoader.LookupString(28073);
                     }
-                    else if (ColorDepth == Config.BitDepth.Bit16)
+                    else if (ColorDepth == Config.BitDepth.B16)
                     {
                         process.StartInfo.Arguments += App.ResourceLoader.LookupString(27651);
                     }

@@ -57,9 +57,9 @@ namespace BPGPconv
 
         private bool IsSupportedExtension(string extension)
         {
-            // Matches the whole extension only, in any case. ".BPG" passes, but ".bpg2" or a
-            // missing extension does not.
-            return System.Text.RegularExpressions.Regex.IsMatch(extension, "^\\.bpg$",
+            // Matches the whole extension only, in any case: the images the encoder reads. ".PNG",
+            // ".jpg" and ".jpeg" pass, but ".png2", ".bpg" or a missing extension does not.
+            return System.Text.RegularExpressions.Regex.IsMatch(extension, "^\\.(png|jpe?g)$",
                                                                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 
@@ -68,7 +68,7 @@ namespace BPGPconv
         /// </summary>
         private void ScanPathRecursive(string path)
         {
-            var pathItem = new PathItem();
+            var pathItem = new DropPathItem();
 
             pathItem.FileName = path;
 
@@ -118,7 +118,7 @@ namespace BPGPconv
 
             entry.Name = System.IO.Path.GetFileName(pathItem.FileName);
 
-            // Shortened only after the check, for display: ".bpg" becomes "BPG".
+            // Shortened only after the check, for display: ".png" becomes "PNG".
             typeInfo.Extension = typeInfo.Extension.Substring(1).ToUpper();
 
             entry.File = new FileInfo(pathItem.FileName);
@@ -286,7 +286,7 @@ namespace BPGPconv
             checkState.Enabled = true;
 
             // The update link is swapped only when the resolved language equals the matched value.
-            if (App.LanguageResolver.ResolveLanguage().Equals(App.LanguageResolver.MatchedValue))
+            if (App.LanguageSelector.ResolveLanguage().Equals(App.LanguageSelector.MatchedValue))
             {
                 cServerVersionRepositoryLink = App.ResourceLoader.LookupString(27890);
             }

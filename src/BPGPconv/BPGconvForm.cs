@@ -68,7 +68,7 @@ namespace BPGPconv
         Config.BitDepth ColorDepth;
         int qualityLevel = 28;
         int compressionLevel = 25;
-        Config.FormatType OutputFormat = Config.FormatType.jpg;
+        Config.FormatType OutputFormat = Config.FormatType.JPEG;
 
         /// <summary>
         /// These options are static and are overwritten from Config.Instance at the start of each
@@ -356,6 +356,7 @@ namespace BPGPconv
             LoadConfig();
 
             menuPanel = new MenuPanel();
+            SideMenu.SetMenuPanel(menuPanel);
 
             // This must run after LoadConfig, because it reads the window position and size from
             // the freshly loaded Config.Instance.

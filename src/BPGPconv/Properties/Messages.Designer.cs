@@ -67,5 +67,35 @@ namespace BPGPconv.Properties {
         internal static string LocalizedMessage16() {
             return GetResourceManager().GetString(global::App.ResourceLoader.LookupString(27524), resourceCulture);
         }
+        internal static string HEVCFILENAME {
+            get {
+                return GetResourceManager().GetString("HEVCFILENAME", resourceCulture);
+            }
+        }
+        internal static string info_nometadata {
+            get {
+                return GetResourceManager().GetString("info_nometadata", resourceCulture);
+            }
+        }
+        internal static string jctvc_description {
+            get {
+                return GetResourceManager().GetString("jctvc_description", resourceCulture);
+            }
+        }
+        internal static string openhevc_description {
+            get {
+                return GetResourceManager().GetString("openhevc_description", resourceCulture);
+            }
+        }
+        internal static string OutPathError {
+            get {
+                return GetResourceManager().GetString("OutPathError", resourceCulture);
+            }
+        }
+        internal static string config_locking {
+            get {
+                return GetResourceManager().GetString("config_locking", resourceCulture);
+            }
+        }
     }
 }

@@ -9,5 +9,14 @@ namespace BPGPconv.Properties {
         }
         
         public static Settings Default { get; }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("bpgconv_")]
+        public string gvTempfolder {
+            get {
+                return ((string)(this["gvTempfolder"]));
+            }
+        }
     }
 }
