@@ -42,7 +42,7 @@ namespace BPGPconv
                 return;
             }
 
-            // In SameFolder mode, OutputFolder is set again for every file, so each result lands
+            // In SameLocation mode, OutputFolder is set again for every file, so each result lands
             // beside its source.
             if (SaveTo == Config.SaveToType.SameLocation)
             {
