@@ -75,12 +75,6 @@ namespace BPGPconv {
 				outpath = Path.Combine(sdir, spath + lastPath);
 
 			}
-			//排他処理
-
-			lock (FileLock) {
-				//ユニーク化
-				outpath = VXNFileUtil.FileDupReName(outpath);
-			}
 
 			//一時ファイルパス
 			var temppath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(), Path.GetRandomFileName());
@@ -122,7 +116,7 @@ namespace BPGPconv {
 			}
 
 			//失敗時
-			if (result > 0) {
+			if (result != 0) {
 				var errorText = Properties.Messages.LocalizedMessage12();
 				if (resultString.IndexOf("openhevc") >= 0) {
 					errorText = Properties.Messages.openhevc_description;
@@ -133,19 +127,28 @@ namespace BPGPconv {
 
 			} else if (File.Exists(tempOutpath)) {
 				//成功時
+				//排他処理
+				lock (FileLock) {
+					//ユニーク化
+					outpath = VXNFileUtil.FileDupReName(outpath);
+					// An empty file reserves the name, so a parallel job picks another.
+					File.Create(outpath).Close();
+				}
 				//書き込み
 				try {
 					if (File.Exists(outpath)) {
 						File.Delete(outpath);
 					}
 					// The encoder writes to a temp path and the file is moved here, so outpath
-					// only ever holds a finished file. The existing target is deleted first
+					// only ever holds a finished file. The reserving empty file is deleted first
 					// because File.Move will not overwrite.
 					File.Move(tempOutpath, outpath);
 				} catch (Exception) {
 					VXNAsync.Invoker(this, () => {
 						fileGrid.Rows[rowIndex].ErrorText = Properties.Messages.OutPathError;
 					});
+					File.Delete(temppath);
+					File.Delete(tempOutpath);
 					return;
 				}
 
@@ -352,14 +355,15 @@ namespace BPGPconv {
 				exeProcess.StartInfo.RedirectStandardError = true;
 
 				exeProcess.Start();
+				// Standard output is drained in the background, so the encoder never blocks on it.
+				exeProcess.BeginOutputReadLine();
 				// Read stderr to the end before waiting, so the result holds the full error text
 				// that ConvertItem searches for the retry and the openhevc hint.
 				result = exeProcess.StandardError.ReadToEnd();
 
 				exeProcess.WaitForExit();
 
-				// A nonzero exit code makes ConvertItem treat the item as failed; ConvertItem
-				// tests it as result > 0.
+				// A nonzero exit code makes ConvertItem treat the item as failed.
 				status = exeProcess.ExitCode;
 
 				exeProcess.Close();

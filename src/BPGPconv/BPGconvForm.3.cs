@@ -42,11 +42,12 @@ namespace BPGPconv
                 return;
             }
 
-            // In SameLocation mode, OutputFolder is set again for every file, so each result lands
+            // In SameLocation mode, each job takes its own source folder, so each result lands
             // beside its source.
+            String saveFolder = OutputFolder;
             if (SaveTo == Config.SaveToType.SameLocation)
             {
-                OutputFolder = Path.GetDirectoryName(srcPath);
+                saveFolder = Path.GetDirectoryName(srcPath);
             }
 
             VXNAsync.Invoker(this, new Action(context.ShowConverting));
@@ -57,10 +58,10 @@ namespace BPGPconv
                 tempBpgPath = Path.ChangeExtension(tempBpgPath, App.ResourceLoader.LookupString(27276));
                 String decodedPath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(), App.ResourceLoader.LookupString(27272) + Path.GetRandomFileName());
                 // The decoder reads a randomly named temp copy, never the source. The copy is
-                // deleted only after a successful move.
+                // deleted only once a move has been tried.
                 File.Copy(srcPath, tempBpgPath, true);
 
-                String outPath = Path.Combine(OutputFolder, Path.GetFileName(srcPath));
+                String outPath = Path.Combine(saveFolder, Path.GetFileName(srcPath));
 
                 // 名前にPrefix・Sufixを付ける
                 if (UseSuffix || UsePrefix)
@@ -77,13 +78,6 @@ namespace BPGPconv
                         name += SuffixText;
                     }
                     outPath = Path.Combine(dir, name + ext);
-                }
-
-                // Duplicate-name renaming is serialized under FileLock, so parallel jobs do not
-                // compute their target names at the same time.
-                lock (FileLock)
-                {
-                    outPath = VXNFileUtil.FileDupReName(outPath);
                 }
 
                 process.StartInfo.FileName = App.ResourceLoader.LookupString(27678);
@@ -129,6 +123,8 @@ namespace BPGPconv
                 process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.RedirectStandardInput = false;
                 process.Start();
+                // Standard output is drained in the background, so the decoder never blocks on it.
+                process.BeginOutputReadLine();
                 // Standard error is read to the end before WaitForExit, so the decoder cannot
                 // stall on a full pipe while this thread waits for it to exit.
                 process.StandardError.ReadToEnd();
@@ -136,9 +132,8 @@ namespace BPGPconv
                 Int32 exitCode = process.ExitCode;
                 process.Close();
 
-                // Only a positive exit code counts as a decode failure. Zero and negative codes go
-                // on to the output-file check.
-                if (exitCode > 0)
+                // Any nonzero exit code counts as a decode failure.
+                if (exitCode != 0)
                 {
                     VXNAsync.Invoker(this, new Action(context.ShowDecodeError));
                     return;
@@ -195,9 +190,17 @@ namespace BPGPconv
                 {
                     ProgressTracker tracker = new ProgressTracker();
                     tracker.Context = context;
+                    // Duplicate-name renaming is serialized under FileLock and takes the output
+                    // format's extension; an empty file reserves the name, so a parallel job
+                    // picks another.
+                    lock (FileLock)
+                    {
+                        outPath = VXNFileUtil.FileDupReName(outPath);
+                        File.Create(outPath).Close();
+                    }
                     try
                     {
-                        // Any existing file at the final path is replaced.
+                        // The reserving empty file is replaced.
                         if (File.Exists(outPath))
                         {
                             File.Delete(outPath);
@@ -207,6 +210,8 @@ namespace BPGPconv
                     catch (Exception)
                     {
                         VXNAsync.Invoker(this, new Action(context.ShowMoveError));
+                        File.Delete(tempBpgPath);
+                        File.Delete(decodedPath);
                         return;
                     }
 
@@ -304,8 +309,9 @@ namespace BPGPconv
                 VXNAsync.Invoker(this, new Action(ShowBatchRunning));
                 VXNAsync.AsyncExecuter(new Action(ExecuteBatch));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                VXNAsync.Invoker(this, () => { CancelBatchUi(); VXNToolMessage(ex.Message); });
             }
         }
 
@@ -350,8 +356,7 @@ namespace BPGPconv
         }
 
         /// <summary>
-        /// Called once per finished job. The row index is e.item.Size reduced by one, but only when
-        /// the result stays above zero. For example, 5 becomes 4, while 1 stays 1 and 0 stays 0.
+        /// Called once per finished job. The row index is e.item.Size, the job's grid row.
         /// </summary>
         private void OnItemProcessed(object sender, VXNParallelProcessor<ConversionJob>.ProcessEventArg e)
         {
@@ -362,10 +367,6 @@ namespace BPGPconv
             SetTaskProgressValue(ProgressPie.CurrentValue, ProgressPie.Maximum);
             UpdatePathOnUi(ReportTitle + App.ResourceLoader.LookupString(27671) + ProcessedCount + App.ResourceLoader.LookupString(27667) + TotalFileCount + App.ResourceLoader.LookupString(27677));
             state.RowIndex = e.item.Size;
-            if (state.RowIndex - 1 > 0)
-            {
-                state.RowIndex = state.RowIndex - 1;
-            }
             VXNAsync.Invoker(this, new Action(state.UpdateRow));
         }
 

@@ -550,8 +550,9 @@ namespace BPGPconv
                 // through AsyncExecuter.
                 VXNAsync.AsyncExecuter(ConvertQueuedFiles);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                VXNAsync.Invoker(this, () => { RestoreUiAfterCancel(); VXNToolMessage(ex.Message); });
             }
         }
 

@@ -1,7 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using BPGPconv;
 using VXNFramework.Controls.FormBasis.Graph;
+using VXNFramework.Threads;
 using Xunit;
 
 namespace BPGconv.Tests
@@ -55,12 +59,29 @@ namespace BPGconv.Tests
         [Fact]
         public void Convert_pressed_again_during_a_batch_stops_it()
         {
-            int count = System.Environment.ProcessorCount + 3;
+            int count = Environment.ProcessorCount + 3;
             using (var app = StartOnPageOne(Enumerable.Range(0, count).Select(i => TestEnvironment.File("f" + i + ".bpg")).ToArray()))
             {
                 app.StartAndStop();
                 Assert.Equal("Canceled", app.Invoke(() => app.Get<Control>("statusLabel2").Text));
                 Assert.False(app.MessageBoxOpen());
+            }
+        }
+
+        [Fact]
+        public void A_finished_row_is_scrolled_to_the_top_of_the_list()
+        {
+            using (var app = StartOnPageOne(Enumerable.Range(0, 40).Select(i => TestEnvironment.File("f" + i + ".bpg")).ToArray()))
+            {
+                const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                var jobType = typeof(BPGconvForm).GetNestedType("ConversionJob", BindingFlags.NonPublic);
+                object job = Activator.CreateInstance(jobType);
+                jobType.GetField("Size").SetValue(job, 2);
+                var argType = typeof(VXNParallelProcessor<>.ProcessEventArg).MakeGenericType(jobType);
+                object arg = Activator.CreateInstance(argType);
+                argType.GetField("item").SetValue(arg, job);
+                typeof(BPGconvForm).GetMethod("OnItemProcessed", flags).Invoke(app.Form, new[] { null, arg });
+                Assert.Equal(2, app.Invoke(() => app.Get<DataGridView>("FileGrid").FirstDisplayedScrollingRowIndex));
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -59,12 +60,12 @@ namespace BPGconv.Tests
         public void Convert_writes_one_bpg_per_image_into_a_new_desktop_folder_each_run()
         {
             string a = TestEnvironment.Image("a.png");
-            string b = TestEnvironment.Image("b.jpg");
+            string b = TestEnvironment.Image("a.jpg");
             using (var app = StartWith(a, b))
             {
                 app.Click("convertButton");
                 Assert.Equal(("The conversion has finished.", "Result"), app.CloseMessageBox());
-                Assert.Equal(new[] { "PrefixDefaulta.bpg", "PrefixDefaultb.bpg" }, Outputs(DesktopOut));
+                Assert.Equal(new[] { "PrefixDefaulta (1).bpg", "PrefixDefaulta.bpg" }, Outputs(DesktopOut));
                 foreach (var output in Directory.GetFiles(DesktopOut))
                 {
                     Assert.Equal(new byte[] { 0x42, 0x50, 0x47, 0xFB }, File.ReadAllBytes(output).Take(4));
@@ -123,6 +124,31 @@ namespace BPGconv.Tests
                 Assert.Equal(new[] { "a_s (1).bpg", "a_s.bpg" }, Outputs(Path.GetDirectoryName(a)));
                 Assert.Equal(new[] { "b_s.bpg" }, Outputs(Path.GetDirectoryName(b)));
                 Assert.False(Directory.Exists(DesktopOut));
+            }
+        }
+
+        [Fact]
+        public void An_encoder_that_writes_much_to_its_standard_output_still_finishes()
+        {
+            string folder = Path.Combine(TestEnvironment.Root, "chatty");
+            string encoder = Path.Combine(folder, "bpgenc.exe");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(encoder, "#!/bin/sh\nyes | head -c 300000\nexec mono \"" +
+                              Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bpgenc.exe") + "\" \"$@\"\n");
+            Process.Start("chmod", "+x \"" + encoder + "\"").WaitForExit();
+            using (var app = StartWith(TestEnvironment.Image("a.png")))
+            {
+                Environment.CurrentDirectory = folder;
+                try
+                {
+                    app.Click("convertButton");
+                    Assert.Equal("The conversion has finished.", app.CloseMessageBox().Text);
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                }
+                Assert.Single(Outputs(DesktopOut));
             }
         }
 
