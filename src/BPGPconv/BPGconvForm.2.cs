@@ -128,28 +128,27 @@ namespace BPGPconv {
 			} else if (File.Exists(tempOutpath)) {
 				//成功時
 				//排他処理
+				// The free name is found and taken under one lock, so a parallel job picks another.
 				lock (FileLock) {
 					//ユニーク化
 					outpath = VXNFileUtil.FileDupReName(outpath);
-					// An empty file reserves the name, so a parallel job picks another.
-					File.Create(outpath).Close();
-				}
-				//書き込み
-				try {
-					if (File.Exists(outpath)) {
-						File.Delete(outpath);
+					//書き込み
+					try {
+						if (File.Exists(outpath)) {
+							File.Delete(outpath);
+						}
+						// The encoder writes to a temp path and the file is moved here, so outpath
+						// only ever holds a finished file. The existing target is deleted first
+						// because File.Move will not overwrite.
+						File.Move(tempOutpath, outpath);
+					} catch (Exception) {
+						VXNAsync.Invoker(this, () => {
+							fileGrid.Rows[rowIndex].ErrorText = Properties.Messages.OutPathError;
+						});
+						File.Delete(temppath);
+						File.Delete(tempOutpath);
+						return;
 					}
-					// The encoder writes to a temp path and the file is moved here, so outpath
-					// only ever holds a finished file. The reserving empty file is deleted first
-					// because File.Move will not overwrite.
-					File.Move(tempOutpath, outpath);
-				} catch (Exception) {
-					VXNAsync.Invoker(this, () => {
-						fileGrid.Rows[rowIndex].ErrorText = Properties.Messages.OutPathError;
-					});
-					File.Delete(temppath);
-					File.Delete(tempOutpath);
-					return;
 				}
 
 				//サイズ比較

@@ -190,29 +190,27 @@ namespace BPGPconv
                 {
                     ProgressTracker tracker = new ProgressTracker();
                     tracker.Context = context;
-                    // Duplicate-name renaming is serialized under FileLock and takes the output
-                    // format's extension; an empty file reserves the name, so a parallel job
-                    // picks another.
+                    // The free name, with the output format's extension, is found and taken under
+                    // one lock, so a parallel job picks another.
                     lock (FileLock)
                     {
                         outPath = VXNFileUtil.FileDupReName(outPath);
-                        File.Create(outPath).Close();
-                    }
-                    try
-                    {
-                        // The reserving empty file is replaced.
-                        if (File.Exists(outPath))
+                        try
                         {
-                            File.Delete(outPath);
+                            // Any existing file at the final path is replaced.
+                            if (File.Exists(outPath))
+                            {
+                                File.Delete(outPath);
+                            }
+                            File.Move(decodedPath, outPath);
                         }
-                        File.Move(decodedPath, outPath);
-                    }
-                    catch (Exception)
-                    {
-                        VXNAsync.Invoker(this, new Action(context.ShowMoveError));
-                        File.Delete(tempBpgPath);
-                        File.Delete(decodedPath);
-                        return;
+                        catch (Exception)
+                        {
+                            VXNAsync.Invoker(this, new Action(context.ShowMoveError));
+                            File.Delete(tempBpgPath);
+                            File.Delete(decodedPath);
+                            return;
+                        }
                     }
 
                     FileInfo outInfo = new FileInfo(outPath);
