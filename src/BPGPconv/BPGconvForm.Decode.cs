@@ -23,14 +23,12 @@ namespace BPGPconv
         {
             ActionContext context = new ActionContext();
             context.Form = this;
-            // job.Size is the grid row used later to read the original size.
-            context.RowIndex = job.Size;
-            String srcPath = job.Label;
+            context.RowIndex = job.RowIndex;
+            String srcPath = job.FilePath;
 
-            // IsRunning works as the stop flag here: the navigator button sets it to true to
-            // request a stop, and StartBatch clears it. Jobs that start after a stop request are
-            // only marked canceled.
-            if (IsRunning)
+            // The navigator button sets StopRequested, and StartBatch clears it. Jobs that start
+            // after a stop request are only marked canceled.
+            if (StopRequested)
             {
                 VXNAsync.Invoker(this, new Action(context.ShowCanceled));
                 return;
@@ -84,11 +82,11 @@ namespace BPGPconv
                 process.StartInfo.Arguments += App.ResourceLoader.LookupString(27745) + decodedPath + App.ResourceLoader.LookupString(27748);
                 if (OutputFormat == Config.FormatType.PNG)
                 {
-                    if (ColorDepth == Config.BitDepth.B8)
+                    if (decodeColorDepth == Config.BitDepth.B8)
                     {
                         process.StartInfo.Arguments += App.ResourceLoader.LookupString(28073);
                     }
-                    else if (ColorDepth == Config.BitDepth.B16)
+                    else if (decodeColorDepth == Config.BitDepth.B16)
                     {
                         process.StartInfo.Arguments += App.ResourceLoader.LookupString(27651);
                     }
@@ -219,7 +217,7 @@ namespace BPGPconv
                     // size / original size times a table factor, so 50000 / 200000 gives 0.25
                     // times that factor. An original size of zero gives Infinity or NaN, not an
                     // exception.
-                    Int64 orgSize = (Int64)FileGrid[1, context.RowIndex].Value;
+                    Int64 orgSize = (Int64)decodeGrid[1, context.RowIndex].Value;
                     tracker.Ratio = (Double)tracker.NewSize / (Double)orgSize * App.DataTables.GetDouble(1);
                     VXNAsync.Invoker(this, new Action(tracker.ShowResult));
                     try
@@ -246,7 +244,7 @@ namespace BPGPconv
         {
             try
             {
-                if (FileGrid.RowCount < 1)
+                if (decodeGrid.RowCount < 1)
                 {
                     return;
                 }
@@ -254,9 +252,9 @@ namespace BPGPconv
                 VXNAsync.Invoker(this, new Action(PrepareBatchUi));
 
                 // Clears any stop request left from an earlier run.
-                IsRunning = false;
+                StopRequested = false;
                 ProcessedCount = 0;
-                TotalFileCount = FileGrid.Rows.Count;
+                TotalFileCount = decodeGrid.Rows.Count;
                 ProgressPie.CurrentValue = 0;
                 ProgressPie.PieForeColor = AccentColor;
                 ProgressPie.AlertColor = AccentColor;
@@ -268,7 +266,7 @@ namespace BPGPconv
                 SuffixText = Config.Instance.SufixText;
                 PrefixText = Config.Instance.PrefixText;
                 OutputFormat = Config.Instance.ImageFormat;
-                ColorDepth = Config.Instance.ColorDepthForDec;
+                decodeColorDepth = Config.Instance.ColorDepthForDec;
 
                 Config.SaveToType saveTo = Config.Instance.SaveTo;
                 switch (saveTo)
@@ -309,7 +307,7 @@ namespace BPGPconv
             }
             catch (Exception ex)
             {
-                VXNAsync.Invoker(this, () => { CancelBatchUi(); VXNToolMessage(ex.Message); });
+                VXNAsync.Invoker(this, () => { CancelBatchUi(); ShowStatusMessage(ex.Message); });
             }
         }
 
@@ -321,10 +319,10 @@ namespace BPGPconv
         {
             BatchState state = new BatchState();
             state.Form = this;
-            KeepMenuOpen = false;
-            Processor.AfterProcess -= new EventHandler<VXNParallelProcessor<ConversionJob>.ProcessEventArg>(OnItemProcessed);
-            Processor.BeforeProcess -= new EventHandler<VXNParallelProcessor<ConversionJob>.ProcessEventArg>(OnBeforeProcess2);
-            Processor.ThreadCompleted -= new EventHandler(OnProcessCompleted);
+            IsConverting = false;
+            decodeProcessor.AfterProcess -= new EventHandler<VXNParallelProcessor<ConversionJob>.ProcessEventArg>(OnItemProcessed);
+            decodeProcessor.BeforeProcess -= new EventHandler<VXNParallelProcessor<ConversionJob>.ProcessEventArg>(OnBeforeDecode);
+            decodeProcessor.ThreadCompleted -= new EventHandler(OnProcessCompleted);
 
             // Invoke throws when the window handle does not exist yet or has been destroyed, so
             // the refresh is skipped in that case.
@@ -337,7 +335,7 @@ namespace BPGPconv
 
             // After a stop request, the aborted message is shown and the final state run is
             // skipped.
-            if (IsRunning)
+            if (StopRequested)
             {
                 VXNAsync.Invoker(this, new Action(ShowAborted));
                 return;
@@ -349,12 +347,12 @@ namespace BPGPconv
             VXNAsync.AsyncExecuter(new Action(state.Run));
         }
 
-        private void OnBeforeProcess2(object sender, VXNParallelProcessor<ConversionJob>.ProcessEventArg e)
+        private void OnBeforeDecode(object sender, VXNParallelProcessor<ConversionJob>.ProcessEventArg e)
         {
         }
 
         /// <summary>
-        /// Called once per finished job. The row index is e.item.Size, the job's grid row.
+        /// Called once per finished job. It scrolls to the job's grid row.
         /// </summary>
         private void OnItemProcessed(object sender, VXNParallelProcessor<ConversionJob>.ProcessEventArg e)
         {
@@ -364,22 +362,22 @@ namespace BPGPconv
             ProgressPie.CurrentValue = ProcessedCount;
             SetTaskProgressValue(ProgressPie.CurrentValue, ProgressPie.Maximum);
             UpdatePathOnUi(ReportTitle + App.ResourceLoader.LookupString(27671) + ProcessedCount + App.ResourceLoader.LookupString(27667) + TotalFileCount + App.ResourceLoader.LookupString(27677));
-            state.RowIndex = e.item.Size;
+            state.RowIndex = e.item.RowIndex;
             VXNAsync.Invoker(this, new Action(state.UpdateRow));
         }
 
         /// <summary>
         /// Tab 0 runs the single conversion, and any other tab runs the batch. While processing is
-        /// active (KeepMenuOpen), the same action requests a stop instead. An open side menu is
+        /// active (IsConverting), the same action requests a stop instead. An open side menu is
         /// hidden first, and the work starts from its callback.
         /// </summary>
-        private void OnNavigatorSelected(object sender, EventArgs e)
+        private void OnConvertClick(object sender, EventArgs e)
         {
             if (Navigator.SelectedIndex == 0)
             {
-                if (KeepMenuOpen)
+                if (IsConverting)
                 {
-                    IsRunning = true;
+                    StopRequested = true;
                     VXNAsync.Invoker(this, new Action(ShowStopRequested));
                     return;
                 }
@@ -392,9 +390,9 @@ namespace BPGPconv
             }
             else
             {
-                if (KeepMenuOpen)
+                if (IsConverting)
                 {
-                    IsRunning = true;
+                    StopRequested = true;
                     VXNAsync.Invoker(this, new Action(ShowBatchStopRequested));
                     return;
                 }

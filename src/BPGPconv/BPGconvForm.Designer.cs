@@ -23,18 +23,18 @@ namespace BPGPconv
             this.sideBarPanel = new Panel();
             this.clearButton = new VXNImageButton();
             this.ProgressPie = new VXBPieGraph();
-            this.statusLabel2 = new KryptonLabel();
+            this.messageLabel = new KryptonLabel();
             this.convertButton = new VXNImageButton();
             this.menuButton = new VXNImageButton();
             this.SideMenu = new VXNSlideMenuPanel();
             this.mainContentPanel = new KryptonPanel();
             this.Navigator = new KryptonNavigator();
-            this.generalPage = new KryptonPage();
+            this.encodePage = new KryptonPage();
             this.gridPanel = new KryptonPanel();
             this.fileGrid = new KryptonDataGridView();
             this.buttonPanel = new KryptonPanel();
-            this.advancedPage = new KryptonPage();
-            this.FileGrid = new KryptonDataGridView();
+            this.decodePage = new KryptonPage();
+            this.decodeGrid = new KryptonDataGridView();
             this.dropPanel = new KryptonPanel();
             this.dataSet = new DataSet();
             this.fileTable = new DataTable("Encode");
@@ -45,16 +45,16 @@ namespace BPGPconv
             // The encode list: name, type, size in bytes, result, path.
             this.fileTable.Columns.AddRange(new DataColumn[] {
                 this.fileNameColumn = new DataColumn("Name"),
-                this.fileStatusColumn = new DataColumn("Type"),
+                this.fileTypeColumn = new DataColumn("Type"),
                 this.fileSizeColumn = new DataColumn("Size", typeof(long)),
-                this.fileProgressColumn = new DataColumn("Result"),
+                this.fileResultColumn = new DataColumn("Result"),
                 this.filePathColumn = new DataColumn("Path") });
             // The decode list, as DropFileEntry.AddFileRow fills it: name, size, result, path.
             this.dropTable.Columns.AddRange(new DataColumn[] {
-                this.settingNameColumn = new DataColumn("Name"),
-                this.settingValueColumn = new DataColumn("Size", typeof(long)),
-                this.settingTypeColumn = new DataColumn("Result"),
-                this.settingHintColumn = new DataColumn("Path") });
+                this.decodeNameColumn = new DataColumn("Name"),
+                this.decodeSizeColumn = new DataColumn("Size", typeof(long)),
+                this.decodeResultColumn = new DataColumn("Result"),
+                this.decodePathColumn = new DataColumn("Path") });
             this.dataSet.Tables.AddRange(new DataTable[] { this.fileTable, this.dropTable });
 
             // The side bar: clear, progress, status, convert and menu; the window is dragged by it.
@@ -65,20 +65,20 @@ namespace BPGPconv
             this.clearButton.Text = "Clear";
             this.clearButton.Font = new Font(this.Font.FontFamily, 6.5f);
             this.clearButton.Click += this.ResetPageState;
-            this.statusLabel2.AutoSize = true;
-            this.statusLabel2.Location = new Point(96, 16);
+            this.messageLabel.AutoSize = true;
+            this.messageLabel.Location = new Point(96, 16);
             this.convertButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.convertButton.SetBounds(this.ClientSize.Width - 172, 8, 80, 32);
             this.convertButton.Text = "Convert";
-            this.convertButton.Click += this.OnNavigatorSelected;
+            this.convertButton.Click += this.OnConvertClick;
             this.menuButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.menuButton.SetBounds(this.ClientSize.Width - 88, 8, 80, 32);
             this.menuButton.Text = "Settings";
             this.menuButton.Click += this.OnMenuToggleClick;
             this.sideBarPanel.Controls.AddRange(new Control[] {
-                this.clearButton, this.ProgressPie, this.statusLabel2, this.convertButton, this.menuButton });
+                this.clearButton, this.ProgressPie, this.messageLabel, this.convertButton, this.menuButton });
 
-            foreach (var grid in new DataGridView[] { this.fileGrid, this.FileGrid })
+            foreach (var grid in new DataGridView[] { this.fileGrid, this.decodeGrid })
             {
                 grid.Dock = DockStyle.Fill;
                 grid.AllowUserToAddRows = false;
@@ -89,7 +89,7 @@ namespace BPGPconv
                 grid.Click += this.HideMenuOnClick;
             }
             this.fileGrid.DataSource = this.fileTable;
-            this.FileGrid.DataSource = this.dropTable;
+            this.decodeGrid.DataSource = this.dropTable;
 
             // Page 0: images to encode; the drop area covers the list while it is empty.
             this.buttonPanel.Dock = DockStyle.Fill;
@@ -101,31 +101,31 @@ namespace BPGPconv
             this.buttonPanel.DragDrop += this.OnFileDrop;
             this.fileGrid.DragEnter += this.OnFileDragEnter;
             this.fileGrid.DragOver += this.OnFileDragOver;
-            this.fileGrid.DragDrop += this.OnFileDrop2;
+            this.fileGrid.DragDrop += this.OnGridFileDrop;
             this.gridPanel.Dock = DockStyle.Fill;
             this.gridPanel.Controls.Add(this.fileGrid);
-            this.generalPage.TextTitle = "Image to BPG";
-            this.generalPage.Controls.Add(this.buttonPanel);
-            this.generalPage.Controls.Add(this.gridPanel);
+            this.encodePage.TextTitle = "Image to BPG";
+            this.encodePage.Controls.Add(this.buttonPanel);
+            this.encodePage.Controls.Add(this.gridPanel);
 
             // Page 1: BPG files to decode.
             this.dropPanel.Dock = DockStyle.Fill;
             this.dropPanel.BackColor = Color.White;
             this.dropPanel.AllowDrop = true;
             this.dropPanel.Click += this.HideMenuOnClick;
-            this.dropPanel.DragEnter += this.OnFileDragLeave;
-            this.dropPanel.DragOver += this.OnFileDragLeave;
+            this.dropPanel.DragEnter += this.OnDecodeDragOver;
+            this.dropPanel.DragOver += this.OnDecodeDragOver;
             this.dropPanel.DragDrop += this.OnFilesDropped;
-            this.FileGrid.DragEnter += this.OnFileDragLeave;
-            this.FileGrid.DragOver += this.OnFileDragLeave;
-            this.FileGrid.DragDrop += this.OnFilesDropped;
-            this.advancedPage.TextTitle = "BPG to image";
-            this.advancedPage.Controls.Add(this.dropPanel);
-            this.advancedPage.Controls.Add(this.FileGrid);
+            this.decodeGrid.DragEnter += this.OnDecodeDragOver;
+            this.decodeGrid.DragOver += this.OnDecodeDragOver;
+            this.decodeGrid.DragDrop += this.OnFilesDropped;
+            this.decodePage.TextTitle = "BPG to image";
+            this.decodePage.Controls.Add(this.dropPanel);
+            this.decodePage.Controls.Add(this.decodeGrid);
 
             this.Navigator.Dock = DockStyle.Fill;
-            this.Navigator.TabPages.Add(this.generalPage);
-            this.Navigator.TabPages.Add(this.advancedPage);
+            this.Navigator.TabPages.Add(this.encodePage);
+            this.Navigator.TabPages.Add(this.decodePage);
             this.Navigator.SelectedIndexChanged += this.UpdateButtonStates;
             this.mainContentPanel.Controls.Add(this.Navigator);
             this.mainContentPanel.Click += this.HideMenuOnClick;

@@ -18,22 +18,21 @@ namespace BPGPconv {
 
 		#region private
 
-		private void ConvertItem(ConversionJob dat) {
+		private void ConvertItem(ConversionJob job) {
 
-			var path = dat.Label;
-			// For this job, dat.Size carries the grid row index, not a byte count.
-			int rowIndex = dat.Size;
+			var path = job.FilePath;
+			int rowIndex = job.RowIndex;
 
 			//中止がリクエストされていたら戻る
-			if (IsRunning) {
+			if (StopRequested) {
 				VXNAsync.Invoker(this, () => {
-					VXNToolMessage("Canceled");
+					ShowStatusMessage("Canceled");
 				});
 				return;
 			}
 			if (!File.Exists(path)) {
 				VXNAsync.Invoker(this, () => {
-					VXNToolMessage("Failed");
+					ShowStatusMessage("Failed");
 				});
 				return;
 			}
@@ -46,7 +45,7 @@ namespace BPGPconv {
 			}
 
 			VXNAsync.Invoker(this, () => {
-				VXNToolMessage(BPGPCONV_TOOL_OPERATION_START + " " + rowIndex.ToString() + ".bpg");
+				ShowStatusMessage(BPGPCONV_TOOL_OPERATION_START + " " + rowIndex.ToString() + ".bpg");
 			});
 			//保存先宣言
 			String outpath = Path.Combine(saveFolder, Path.GetFileName(path));
@@ -207,25 +206,25 @@ namespace BPGPconv {
 		}
 
 		private void OnThreadCompleted(object sender, EventArgs e) {
-			KeepMenuOpen = false;
+			IsConverting = false;
 			// Handlers are detached so that the next batch run, which subscribes again, does not
 			// fire them twice.
-			batchProcessor.AfterProcess -= OnAfterProcess;
-			batchProcessor.BeforeProcess -= OnBeforeProcess;
-			batchProcessor.ThreadCompleted -= OnThreadCompleted;
+			encodeProcessor.AfterProcess -= OnAfterProcess;
+			encodeProcessor.BeforeProcess -= OnBeforeProcess;
+			encodeProcessor.ThreadCompleted -= OnThreadCompleted;
 			if (this.IsHandleCreated) {
 				this.Invoke((MethodInvoker)delegate() {
 					convertButton.Enabled = true;
 					clearButton.EnabledButton = true;
-					generalPage.TextTitle = Messages.LocalizedMessage07();
+					encodePage.TextTitle = Messages.LocalizedMessage07();
 				});
 			}
 			SetTaskProgressState(TaskbarProgressBarState.NoProgress);
 
 			// A cancelled batch keeps the current path text and shows no completion dialog.
-			if (IsRunning) {
+			if (StopRequested) {
 				VXNAsync.Invoker(this, () => {
-					VXNToolMessage("Canceled");
+					ShowStatusMessage("Canceled");
 				});
 				return;
 			}
@@ -235,7 +234,7 @@ namespace BPGPconv {
 			//完了通知
 			VXNAsync.AsyncExecuter(() => {
 				VXNAsync.Invoker(this, () => {
-					Messageボックスinput(Messages.LocalizedMessage08(), Messages.LocalizedMessage07(), q: false);
+					ShowMessageBox(Messages.LocalizedMessage08(), Messages.LocalizedMessage07(), q: false);
 				});
 			});
 		}
@@ -262,16 +261,16 @@ namespace BPGPconv {
 				exeProcess.StartInfo.FileName = Properties.Messages.HEVCFILENAME;
 				exeProcess.StartInfo.Arguments = "-b " + qualityLevel + " ";
 
-				if (disableSao) {
+				if (lossless) {
 					exeProcess.StartInfo.Arguments += " -a";
 				}
-				if (disableDeblocking) {
+				if (keepMetadata) {
 					exeProcess.StartInfo.Arguments += " -o ";
 				}
-				if (enableWpp) {
+				if (hash) {
 					exeProcess.StartInfo.Arguments += " -p 47";
 				}
-				if (enableLossless) {
+				if (limitedRange) {
 					exeProcess.StartInfo.Arguments += " -q 8";
 				}
 

@@ -76,16 +76,16 @@ namespace BPGPconv
 
             if (System.IO.Directory.Exists(pathItem.FileName))
             {
-                var pThreadCheckDir = System.IO.Directory.GetDirectories(pathItem.FileName);
+                var directories = System.IO.Directory.GetDirectories(pathItem.FileName);
 
-                foreach (var item in pThreadCheckDir)
+                foreach (var item in directories)
                 {
                     this.ScanPathRecursive(item);
                 }
 
-                var pThreadCheckFile = System.IO.Directory.GetFiles(pathItem.FileName);
+                var files = System.IO.Directory.GetFiles(pathItem.FileName);
 
-                foreach (var item in pThreadCheckFile)
+                foreach (var item in files)
                 {
                     this.ScanPathRecursive(item);
                 }
@@ -150,7 +150,7 @@ namespace BPGPconv
 
                 this.pendingFiles.Clear();
 
-                this.IsRunning = true;
+                this.StopRequested = true;
 
                 this.clearButton.EnabledButton = false;
 
@@ -164,7 +164,7 @@ namespace BPGPconv
 
                 this.droppedPaths.Clear();
 
-                this.IsRunning = true;
+                this.StopRequested = true;
 
                 this.clearButton.EnabledButton = false;
 
@@ -193,7 +193,7 @@ namespace BPGPconv
         /// <summary>
         /// Dropped files and folders arrive as an array of full paths.
         /// </summary>
-        private void OnFileDrop2(object sender, DragEventArgs e)
+        private void OnGridFileDrop(object sender, DragEventArgs e)
         {
             if (!e.Data.GetDataPresent(DataFormats.FileDrop))
             {
@@ -254,8 +254,8 @@ namespace BPGPconv
             animation.StoryBoard.PlayWithDispose();
 
             // Both startup tasks start without waiting for the animation to finish.
-            VXNAsync.AsyncExecuter(new Action(this.RunStartupTask));
-            VXNAsync.AsyncExecuter(new Action(this.RunStartupTask2));
+            VXNAsync.AsyncExecuter(new Action(this.StartUpdateCheck));
+            VXNAsync.AsyncExecuter(new Action(this.StartOpenAppFolder));
         }
 
         private void OpenAppFolder()
@@ -355,17 +355,17 @@ namespace BPGPconv
         {
             if (this.Navigator.SelectedIndex == 0)
             {
-                this.statusLabel2.Text = Messages.LocalizedMessage06();
+                this.messageLabel.Text = Messages.LocalizedMessage06();
 
                 this.clearButton.EnabledButton = this.fileGrid.Rows.Count > 0;
                 this.convertButton.EnabledButton = this.fileGrid.Rows.Count > 0;
             }
             else
             {
-                this.statusLabel2.Text = Messages.LocalizedMessage03();
+                this.messageLabel.Text = Messages.LocalizedMessage03();
 
-                this.clearButton.EnabledButton = this.FileGrid.Rows.Count > 0;
-                this.convertButton.EnabledButton = this.FileGrid.Rows.Count > 0;
+                this.clearButton.EnabledButton = this.decodeGrid.Rows.Count > 0;
+                this.convertButton.EnabledButton = this.decodeGrid.Rows.Count > 0;
             }
         }
 
@@ -400,7 +400,7 @@ namespace BPGPconv
                                                                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 
-        private void OnFileDragLeave(object sender, DragEventArgs e)
+        private void OnDecodeDragOver(object sender, DragEventArgs e)
         {
             e.Effect = DragDropEffects.Link;
         }
@@ -415,16 +415,16 @@ namespace BPGPconv
 
             if (System.IO.Directory.Exists(pathItem.FileName))
             {
-                var pThreadCheckDir = System.IO.Directory.GetDirectories(pathItem.FileName);
+                var directories = System.IO.Directory.GetDirectories(pathItem.FileName);
 
-                foreach (var item in pThreadCheckDir)
+                foreach (var item in directories)
                 {
                     this.ScanDroppedPath(item);
                 }
 
-                var pThreadCheckFile = System.IO.Directory.GetFiles(pathItem.FileName);
+                var files = System.IO.Directory.GetFiles(pathItem.FileName);
 
-                foreach (var item in pThreadCheckFile)
+                foreach (var item in files)
                 {
                     this.ScanDroppedPath(item);
                 }

@@ -16,12 +16,12 @@ namespace BPGPconv
 
         #region Startup
 
-        private void RunStartupTask()
+        private void StartUpdateCheck()
         {
             VXNAsync.Invoker(this, this.CheckForUpdates);
         }
 
-        private void RunStartupTask2()
+        private void StartOpenAppFolder()
         {
             VXNAsync.Invoker(this, this.OpenAppFolder);
         }
@@ -37,33 +37,33 @@ namespace BPGPconv
 
         private void ConvertQueuedFiles()
         {
-            KeepMenuOpen = true;
-            batchProcessor = new VXNParallelProcessor<ConversionJob>();
-            batchProcessor.BeforeProcess += OnBeforeProcess;
-            batchProcessor.AfterProcess += OnAfterProcess;
-            batchProcessor.ThreadCompleted += OnThreadCompleted;
-            RunJobs(batchProcessor, this.fileGrid, 4, ConvertItem);
+            IsConverting = true;
+            encodeProcessor = new VXNParallelProcessor<ConversionJob>();
+            encodeProcessor.BeforeProcess += OnBeforeProcess;
+            encodeProcessor.AfterProcess += OnAfterProcess;
+            encodeProcessor.ThreadCompleted += OnThreadCompleted;
+            RunJobs(encodeProcessor, this.fileGrid, 4, ConvertItem);
         }
 
         private void ExecuteBatch()
         {
-            KeepMenuOpen = true;
-            Processor = new VXNParallelProcessor<ConversionJob>();
-            Processor.BeforeProcess += OnBeforeProcess2;
-            Processor.AfterProcess += OnItemProcessed;
-            Processor.ThreadCompleted += OnProcessCompleted;
-            RunJobs(Processor, this.FileGrid, 3, ConvertFile);
+            IsConverting = true;
+            decodeProcessor = new VXNParallelProcessor<ConversionJob>();
+            decodeProcessor.BeforeProcess += OnBeforeDecode;
+            decodeProcessor.AfterProcess += OnItemProcessed;
+            decodeProcessor.ThreadCompleted += OnProcessCompleted;
+            RunJobs(decodeProcessor, this.decodeGrid, 3, ConvertFile);
         }
 
         /// <summary>
-        /// Queues one job per grid row (Label the row's path, Size the row index) and runs them.
+        /// Queues one job per grid row (the row's path and index) and runs them.
         /// </summary>
         private void RunJobs(VXNParallelProcessor<ConversionJob> processor, DataGridView grid, int pathColumn,
                              Action<ConversionJob> work)
         {
             foreach (DataGridViewRow row in grid.Rows)
             {
-                processor.Add(new ConversionJob { Label = (string)row.Cells[pathColumn].Value, Size = row.Index });
+                processor.Add(new ConversionJob { FilePath = (string)row.Cells[pathColumn].Value, RowIndex = row.Index });
             }
             processor.Run(work);
         }
@@ -77,7 +77,7 @@ namespace BPGPconv
         private void PrepareBatchUi()
         {
             this.clearButton.EnabledButton = false;
-            this.ProgressPie.Maximum = this.FileGrid.Rows.Count;
+            this.ProgressPie.Maximum = this.decodeGrid.Rows.Count;
         }
 
         private void ShowProgressUi()
@@ -103,7 +103,7 @@ namespace BPGPconv
         private void ShowStopRequested()
         {
             this.convertButton.Enabled = false;
-            this.VXNToolMessage("Stopping");
+            this.ShowStatusMessage("Stopping");
         }
 
         private void ShowBatchStopRequested()
@@ -113,14 +113,14 @@ namespace BPGPconv
 
         private void ShowAborted()
         {
-            this.VXNToolMessage("Canceled");
+            this.ShowStatusMessage("Canceled");
         }
 
         private void RefreshAfterCompletion()
         {
             this.convertButton.Enabled = true;
             this.clearButton.EnabledButton = true;
-            this.FileGrid.Refresh();
+            this.decodeGrid.Refresh();
         }
 
         private void RunConversionAfterMenu()
@@ -138,12 +138,12 @@ namespace BPGPconv
             this.fileGrid[3, rowIndex].Value = newSize + " (" + ratio.ToString("0.0") + "% saved) " + note;
         }
 
-        private void VXNToolMessage(string text)
+        private void ShowStatusMessage(string text)
         {
-            this.statusLabel2.Text = text;
+            this.messageLabel.Text = text;
         }
 
-        private DialogResult Messageボックスinput(string text, string caption, bool q)
+        private DialogResult ShowMessageBox(string text, string caption, bool q)
         {
             return MessageBox.Show(this, text, caption, q ? MessageBoxButtons.YesNo : MessageBoxButtons.OK);
         }
@@ -242,7 +242,7 @@ namespace BPGPconv
 
             public void Step4() { Reveal(Owner.clearButton); }
 
-            public void Step5() { Reveal(Owner.statusLabel2); }
+            public void Step5() { Reveal(Owner.messageLabel); }
 
             public void Step6()
             {
@@ -277,18 +277,18 @@ namespace BPGPconv
         #region Decode outcomes
 
         /// <summary>
-        /// Shows a decode job's outcome on FileGrid, as ConvertItem does on fileGrid.
+        /// Shows a decode job's outcome on decodeGrid, as ConvertItem does on fileGrid.
         /// </summary>
         private sealed class ActionContext
         {
             public BPGconvForm Form;
             public int RowIndex;
 
-            public void ShowCanceled() { Form.VXNToolMessage("Canceled"); }
+            public void ShowCanceled() { Form.ShowStatusMessage("Canceled"); }
 
-            public void ShowFileNotFound() { Form.VXNToolMessage("Failed"); }
+            public void ShowFileNotFound() { Form.ShowStatusMessage("Failed"); }
 
-            public void ShowConverting() { Form.VXNToolMessage(BPGPCONV_TOOL_OPERATION_START + " " + RowIndex); }
+            public void ShowConverting() { Form.ShowStatusMessage(BPGPCONV_TOOL_OPERATION_START + " " + RowIndex); }
 
             public void ShowDecodeError() { ShowError(Messages.LocalizedMessage12()); }
 
@@ -300,7 +300,7 @@ namespace BPGPconv
 
             private void ShowError(string text)
             {
-                Form.FileGrid.Rows[RowIndex].ErrorText = text;
+                Form.decodeGrid.Rows[RowIndex].ErrorText = text;
             }
         }
 
@@ -312,7 +312,7 @@ namespace BPGPconv
 
             public void ShowResult()
             {
-                Context.Form.FileGrid[2, Context.RowIndex].Value = NewSize + " (" + Ratio.ToString("0.00") + ")";
+                Context.Form.decodeGrid[2, Context.RowIndex].Value = NewSize + " (" + Ratio.ToString("0.00") + ")";
             }
         }
 
@@ -323,7 +323,7 @@ namespace BPGPconv
 
             public void UpdateRow()
             {
-                Form.FileGrid.FirstDisplayedScrollingRowIndex = RowIndex;
+                Form.decodeGrid.FirstDisplayedScrollingRowIndex = RowIndex;
             }
         }
 
@@ -340,7 +340,7 @@ namespace BPGPconv
             {
                 VXNAsync.Invoker(Form, () =>
                 {
-                    foreach (DataGridViewRow row in Form.FileGrid.Rows)
+                    foreach (DataGridViewRow row in Form.decodeGrid.Rows)
                     {
                         if (!string.IsNullOrEmpty(row.Cells[2].Value as string))
                         {
@@ -351,7 +351,7 @@ namespace BPGPconv
                             ErrorCount++;
                         }
                     }
-                    Form.Messageボックスinput(string.Format(Messages.LocalizedMessage09(), CompletedCount, ErrorCount),
+                    Form.ShowMessageBox(string.Format(Messages.LocalizedMessage09(), CompletedCount, ErrorCount),
                                             Messages.LocalizedMessage07(), q: false);
                 });
             }

@@ -17,8 +17,8 @@ namespace BPGPconv
 
         private struct ConversionJob 
         { 
-            public string Label;
-            public int Size; 
+            public string FilePath;
+            public int RowIndex; 
         }
 
         #endregion
@@ -53,13 +53,13 @@ namespace BPGPconv
             private void UpdateControls()
             {
                 // Buttons are only enabled here; this method never disables them.
-                if (Owner.FileGrid.Rows.Count > 0)
+                if (Owner.decodeGrid.Rows.Count > 0)
                 {
                     Owner.clearButton.EnabledButton = true;
                     Owner.convertButton.EnabledButton = true;
                 }
 
-                if (Owner.FileGrid.Rows.Count == 0)
+                if (Owner.decodeGrid.Rows.Count == 0)
                 {
                     Owner.dropPanel.Visible = true;
                 }

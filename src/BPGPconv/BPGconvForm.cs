@@ -40,7 +40,7 @@ namespace BPGPconv
         /// This flag is volatile so that a write on one thread is seen by reads on others, such as
         /// the conversion started by AsyncExecuter.
         /// </summary>
-        private volatile bool IsRunning;
+        private volatile bool StopRequested;
 
         MenuPanel menuPanel;
 
@@ -54,18 +54,18 @@ namespace BPGPconv
         /// that.
         /// </summary>
         TaskbarManager taskbarManager = null;               // 進捗表示用
-        bool KeepMenuOpen;
+        bool IsConverting;
         int ProcessedCount;
         int TotalFileCount;
-        bool disableSao;
-        bool disableDeblocking;
-        bool enableLossless;
-        bool enableWpp;
+        bool lossless;
+        bool keepMetadata;
+        bool limitedRange;
+        bool hash;
         Config.HEVCEncoder encoder = Config.HEVCEncoder.X265;
         Config.BitDepth colorDepth;
         Config.ChromaFormat chromaFormat;
         Config.ColorSpace colorSpace;
-        Config.BitDepth ColorDepth;
+        Config.BitDepth decodeColorDepth;
         int qualityLevel = 28;
         int compressionLevel = 25;
         Config.FormatType OutputFormat = Config.FormatType.JPEG;
@@ -84,13 +84,13 @@ namespace BPGPconv
 
         //==============================================================================
         // クラス変数
-        VXNParallelProcessor<ConversionJob> batchProcessor;
+        VXNParallelProcessor<ConversionJob> encodeProcessor;
 
         string OutputFolder;
 
         object FileLock = new object();
 
-        VXNParallelProcessor<ConversionJob> Processor;
+        VXNParallelProcessor<ConversionJob> decodeProcessor;
 
         static string defaultInputPath;
         static string defaultOutputPath;
@@ -123,8 +123,8 @@ namespace BPGPconv
         private DataTable fileTable;
         private DataColumn fileNameColumn;
         private DataColumn filePathColumn;
-        private DataColumn fileStatusColumn;
-        private DataColumn fileProgressColumn;
+        private DataColumn fileTypeColumn;
+        private DataColumn fileResultColumn;
         private DataColumn fileSizeColumn;
         private DataSet dataSet;
         private KryptonDataGridView fileGrid;
@@ -135,23 +135,23 @@ namespace BPGPconv
         private VXNImageButton addFilesButton;
         private DataColumn progressColumn;
         private KryptonNavigator Navigator;
-        private KryptonPage generalPage;
-        private KryptonPage advancedPage;
+        private KryptonPage encodePage;
+        private KryptonPage decodePage;
         private KryptonPanel settingsPanel;
         private KryptonPanel dropPanel;
         private KryptonLabel previewLabel;
-        private KryptonDataGridView FileGrid;
+        private KryptonDataGridView decodeGrid;
         private VXNFlashBar topFlashBar;
         private VXNFlashBar bottomFlashBar;
         private DataTable dropTable;
-        private DataColumn settingNameColumn;
-        private DataColumn settingValueColumn;
-        private DataColumn settingTypeColumn;
-        private DataColumn settingHintColumn;
+        private DataColumn decodeNameColumn;
+        private DataColumn decodeSizeColumn;
+        private DataColumn decodeResultColumn;
+        private DataColumn decodePathColumn;
         private DataColumn settingFlagColumn;
         private VXNSlideMenuPanel SideMenu;
         private Panel sideBarPanel;
-        private KryptonLabel statusLabel2;
+        private KryptonLabel messageLabel;
         private VXNImageButton convertButton;
         private VXNImageButton clearButton;
         private VXBPieGraph ProgressPie;
@@ -184,7 +184,7 @@ namespace BPGPconv
             this.clearButton.Visible = false;
             this.convertButton.Visible = false;
             this.sideBarPanel.Visible = false;
-            this.statusLabel2.Visible = false;
+            this.messageLabel.Visible = false;
             this.menuButton.Visible = false;
 
             // メニューパネル初期表示位置
@@ -233,8 +233,8 @@ namespace BPGPconv
                 var font = this.statusLabel.Font;
                 var setFont = new Font(font.Name, (float)(font.Size * (1.0 / rate)));
                 this.statusLabel.Font = setFont;
-                this.statusLabel2.StateCommon.ShortText.Font = new Font(this.statusLabel2.StateCommon.ShortText.Font.Name,
-                                                                        (float)(this.statusLabel2.StateCommon.ShortText.Font.Size * (1.0 / rate)));
+                this.messageLabel.StateCommon.ShortText.Font = new Font(this.messageLabel.StateCommon.ShortText.Font.Name,
+                                                                        (float)(this.messageLabel.StateCommon.ShortText.Font.Size * (1.0 / rate)));
             }
             // This closes the SuspendLayout opened before the controls were adjusted, including
             // the DPI changes above.
@@ -313,8 +313,8 @@ namespace BPGPconv
             // DataGridViewのSelection
             this.fileGrid.RowsDefaultCellStyle.SelectionBackColor = color;
             this.fileGrid.RowsDefaultCellStyle.SelectionForeColor = l240;
-            this.FileGrid.RowsDefaultCellStyle.SelectionBackColor = color;
-            this.FileGrid.RowsDefaultCellStyle.SelectionForeColor = l240;
+            this.decodeGrid.RowsDefaultCellStyle.SelectionBackColor = color;
+            this.decodeGrid.RowsDefaultCellStyle.SelectionForeColor = l240;
 
             // アクティブなタブの配色
             this.formPalette.TabStyles.TabCommon.StateSelected.Back.Color1 = color;
@@ -351,7 +351,7 @@ namespace BPGPconv
             // Both buttons stay disabled while the config loads and the window is restored.
             clearButton.EnabledButton = false;
             convertButton.EnabledButton = false;
-            statusLabel2.Text = Messages.LocalizedMessage06();
+            messageLabel.Text = Messages.LocalizedMessage06();
 
             LoadConfig();
 
@@ -465,7 +465,7 @@ namespace BPGPconv
 
                 VXNAsync.Invoker(this, PrepareConversionUi);
 
-                IsRunning = false;
+                StopRequested = false;
                 // The total is taken from the grid row count at start; rows added during the run
                 // are not counted.
                 TotalFileCount = this.fileGrid.Rows.Count;
@@ -485,10 +485,10 @@ namespace BPGPconv
                 SuffixText = Config.Instance.SufixText;
                 PrefixText = Config.Instance.PrefixText;
                 qualityLevel = Config.Instance.QualityLevel;
-                disableSao = Config.Instance.Lossless;
-                enableLossless = Config.Instance.LimitedRangeForEnc;
-                disableDeblocking = Config.Instance.KeepMetaDeataForEnc;
-                enableWpp = Config.Instance.HashForEnc;
+                lossless = Config.Instance.Lossless;
+                limitedRange = Config.Instance.LimitedRangeForEnc;
+                keepMetadata = Config.Instance.KeepMetaDeataForEnc;
+                hash = Config.Instance.HashForEnc;
                 compressionLevel = Config.Instance.CompressionLevel;
                 colorSpace = Config.Instance.ColorSpaceForEnc;
                 chromaFormat = Config.Instance.ChromaFormatForEnc;
@@ -552,7 +552,7 @@ namespace BPGPconv
             }
             catch (Exception ex)
             {
-                VXNAsync.Invoker(this, () => { RestoreUiAfterCancel(); VXNToolMessage(ex.Message); });
+                VXNAsync.Invoker(this, () => { RestoreUiAfterCancel(); ShowStatusMessage(ex.Message); });
             }
         }
 

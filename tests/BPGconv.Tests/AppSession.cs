@@ -113,7 +113,7 @@ namespace BPGconv.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             Assert.True(shown.Wait(TimeSpan.FromSeconds(30)), "the window did not open");
-            Until(() => Get<Control>("statusLabel2").Visible);
+            Until(() => Get<Control>("messageLabel").Visible);
             if (closeStartupMessage)
             {
                 StartupMessage = CloseMessageBox().Text;
@@ -162,13 +162,13 @@ namespace BPGconv.Tests
             Invoke(() =>
             {
                 Get<Button>("convertButton").PerformClick();
-                while (!Get<bool>("KeepMenuOpen"))
+                while (!Get<bool>("IsConverting"))
                 {
                     Thread.Sleep(5);
                 }
                 Get<Button>("convertButton").PerformClick();
             });
-            Until(() => Get<Button>("convertButton").Enabled && !Get<bool>("KeepMenuOpen"));
+            Until(() => Get<Button>("convertButton").Enabled && !Get<bool>("IsConverting"));
         }
 
         /// <summary>

@@ -35,11 +35,11 @@ namespace BPGconv.Tests
             TestEnvironment.File("more/n.txt");
             using (var app = StartOnPageOne(Path.Combine(TestEnvironment.Data, "more"), x))
             {
-                Assert.Contains("BPG files", app.Invoke(() => app.Get<Control>("statusLabel2").Text));
+                Assert.Contains("BPG files", app.Invoke(() => app.Get<Control>("messageLabel").Text));
                 string w = TestEnvironment.File("w.bpg");
-                app.Drop("FileGrid", x, w);
-                app.Until(() => app.Get<DataGridView>("FileGrid").Rows.Count == 3);
-                Assert.Equal(new[] { "w.bpg|7||" + w + "|", "x.bpg|7||" + x + "|", "y.BPG|7||" + y + "|" }, app.Rows("FileGrid"));
+                app.Drop("decodeGrid", x, w);
+                app.Until(() => app.Get<DataGridView>("decodeGrid").Rows.Count == 3);
+                Assert.Equal(new[] { "w.bpg|7||" + w + "|", "x.bpg|7||" + x + "|", "y.BPG|7||" + y + "|" }, app.Rows("decodeGrid"));
                 Assert.Empty(app.Rows("fileGrid"));
             }
         }
@@ -63,7 +63,7 @@ namespace BPGconv.Tests
             using (var app = StartOnPageOne(Enumerable.Range(0, count).Select(i => TestEnvironment.File("f" + i + ".bpg")).ToArray()))
             {
                 app.StartAndStop();
-                Assert.Equal("Canceled", app.Invoke(() => app.Get<Control>("statusLabel2").Text));
+                Assert.Equal("Canceled", app.Invoke(() => app.Get<Control>("messageLabel").Text));
                 Assert.False(app.MessageBoxOpen());
             }
         }
@@ -76,12 +76,12 @@ namespace BPGconv.Tests
                 const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
                 var jobType = typeof(BPGconvForm).GetNestedType("ConversionJob", BindingFlags.NonPublic);
                 object job = Activator.CreateInstance(jobType);
-                jobType.GetField("Size").SetValue(job, 2);
+                jobType.GetField("RowIndex").SetValue(job, 2);
                 var argType = typeof(VXNParallelProcessor<>.ProcessEventArg).MakeGenericType(jobType);
                 object arg = Activator.CreateInstance(argType);
                 argType.GetField("item").SetValue(arg, job);
                 typeof(BPGconvForm).GetMethod("OnItemProcessed", flags).Invoke(app.Form, new[] { null, arg });
-                Assert.Equal(2, app.Invoke(() => app.Get<DataGridView>("FileGrid").FirstDisplayedScrollingRowIndex));
+                Assert.Equal(2, app.Invoke(() => app.Get<DataGridView>("decodeGrid").FirstDisplayedScrollingRowIndex));
             }
         }
 
@@ -96,7 +96,7 @@ namespace BPGconv.Tests
                 app.Invoke(() => { app.Get<TabControl>("Navigator").SelectedIndex = 1; });
 
                 app.Click("clearButton");
-                app.Until(() => app.Get<DataGridView>("FileGrid").Rows.Count == 0 && app.Get<Control>("dropPanel").Visible);
+                app.Until(() => app.Get<DataGridView>("decodeGrid").Rows.Count == 0 && app.Get<Control>("dropPanel").Visible);
                 Assert.False(app.Get<Button>("convertButton").Enabled);
                 Assert.Single(app.Rows("fileGrid"));
 

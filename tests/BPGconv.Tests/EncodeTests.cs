@@ -161,7 +161,7 @@ namespace BPGconv.Tests
                 File.Delete(gone);
                 app.Click("convertButton");
                 app.CloseMessageBox();
-                Assert.Equal("Failed", app.Invoke(() => app.Get<Control>("statusLabel2").Text));
+                Assert.Equal("Failed", app.Invoke(() => app.Get<Control>("messageLabel").Text));
                 Assert.Empty(Outputs(DesktopOut));
             }
         }
@@ -176,7 +176,7 @@ namespace BPGconv.Tests
                 var dialog = app.OpenForm(form => form != app.Form && form.Visible);
                 app.Invoke(() => dialog.Close());
                 app.Until(() => app.Get<Button>("clearButton").Enabled);
-                Assert.False(app.Get<bool>("KeepMenuOpen"));
+                Assert.False(app.Get<bool>("IsConverting"));
                 Assert.False(app.MessageBoxOpen());
                 Assert.Empty(Directory.GetFiles(TestEnvironment.Root, "*.bpg", SearchOption.AllDirectories));
             }
@@ -204,7 +204,7 @@ namespace BPGconv.Tests
             using (var app = StartWith(Enumerable.Range(0, count).Select(i => TestEnvironment.Image("i" + i + ".png")).ToArray()))
             {
                 app.StartAndStop();
-                Assert.Equal("Canceled", app.Invoke(() => app.Get<Control>("statusLabel2").Text));
+                Assert.Equal("Canceled", app.Invoke(() => app.Get<Control>("messageLabel").Text));
                 Assert.Equal(" (" + count + " / " + count + ")", app.Invoke(() => app.Get<ToolStripItem>("statusLabel").Text));
                 Assert.InRange(Outputs(DesktopOut).Length, 0, Environment.ProcessorCount);
                 Assert.False(app.MessageBoxOpen());

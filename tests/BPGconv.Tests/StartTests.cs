@@ -25,12 +25,12 @@ namespace BPGconv.Tests
                 Assert.Equal(new Rectangle(screen.Width / 2 - 400, screen.Height / 2 - 300, 800, 600), app.Invoke(() => app.Form.Bounds));
                 Assert.Equal(0.9, app.Invoke(() => app.Form.Opacity), 3);
                 Assert.Equal(Color.FromArgb(255, 0, 102), app.Get<Control>("topFlashBar").BackColor);
-                foreach (var name in new[] { "sideBarPanel", "menuButton", "convertButton", "clearButton", "statusLabel2" })
+                foreach (var name in new[] { "sideBarPanel", "menuButton", "convertButton", "clearButton", "messageLabel" })
                 {
                     Assert.True(app.Invoke(() => app.Get<Control>(name).Visible), name);
                 }
                 Assert.False(app.Invoke(() => app.Get<Button>("convertButton").Enabled));
-                Assert.Contains("PNG or JPEG", app.Invoke(() => app.Get<Control>("statusLabel2").Text));
+                Assert.Contains("PNG or JPEG", app.Invoke(() => app.Get<Control>("messageLabel").Text));
                 Assert.StartsWith("Current version is is the latest version", app.StartupMessage);
             }
         }
