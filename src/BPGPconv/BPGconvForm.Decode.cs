@@ -218,7 +218,7 @@ namespace BPGPconv
                     // times that factor. An original size of zero gives Infinity or NaN, not an
                     // exception.
                     Int64 orgSize = (Int64)decodeGrid[1, context.RowIndex].Value;
-                    tracker.Ratio = (Double)tracker.NewSize / (Double)orgSize * App.DataTables.GetDouble(1);
+                    tracker.Ratio = (Double)tracker.NewSize / orgSize * App.DataTables.GetDouble(1);
                     VXNAsync.Invoker(this, new Action(tracker.ShowResult));
                     try
                     {

@@ -89,7 +89,6 @@ namespace BPGPconv {
 			// the item falls to the OutPathError branch.
 			int result = 0;
 
-			var encoder = this.encoder;
 			//変換内容
 			var resultString = "";
 			var tempOutpath = Path.Combine(VXNPath.getApplicationTempPathWithCreateDir(),
@@ -157,7 +156,7 @@ namespace BPGPconv {
 				// This is the percentage saved. For example, 200000 bytes shrinking to 50000 gives
 				// 100 - 25 = 75. It goes negative when the output is larger, and becomes
 				// non-finite when the original size is 0.
-				double ratio = 100.0 - (double)newSize / (double)originalSize * 100.0;
+				double ratio = 100.0 - (double)newSize / originalSize * 100.0;
 
 				VXNAsync.Invoker(this, () => {
 					outputCompleted(rowIndex, newSize, ratio, encoderNote);

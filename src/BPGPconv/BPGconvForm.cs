@@ -231,8 +231,7 @@ namespace BPGPconv
                 var rate = (currentDpi + 3) / 96.0;
                 this.SideMenu.ItemHeight = (int)(this.SideMenu.ItemHeight * rate);
                 var font = this.statusLabel.Font;
-                var setFont = new Font(font.Name, (float)(font.Size * (1.0 / rate)));
-                this.statusLabel.Font = setFont;
+                this.statusLabel.Font = new Font(font.Name, (float)(font.Size * (1.0 / rate)));
                 this.messageLabel.StateCommon.ShortText.Font = new Font(this.messageLabel.StateCommon.ShortText.Font.Name,
                                                                         (float)(this.messageLabel.StateCommon.ShortText.Font.Size * (1.0 / rate)));
             }
