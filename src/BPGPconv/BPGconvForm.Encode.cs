@@ -233,7 +233,7 @@ namespace BPGPconv {
 			//完了通知
 			VXNAsync.AsyncExecuter(() => {
 				VXNAsync.Invoker(this, () => {
-					ShowMessageBox(Messages.LocalizedMessage08(), Messages.LocalizedMessage07(), q: false);
+					ShowMessageBox(Messages.LocalizedMessage08(), Messages.LocalizedMessage07(), yesNo: false);
 				});
 			});
 		}

@@ -143,9 +143,9 @@ namespace BPGPconv
             this.messageLabel.Text = text;
         }
 
-        private DialogResult ShowMessageBox(string text, string caption, bool q)
+        private DialogResult ShowMessageBox(string text, string caption, bool yesNo)
         {
-            return MessageBox.Show(this, text, caption, q ? MessageBoxButtons.YesNo : MessageBoxButtons.OK);
+            return MessageBox.Show(this, text, caption, yesNo ? MessageBoxButtons.YesNo : MessageBoxButtons.OK);
         }
 
         #endregion
@@ -352,7 +352,7 @@ namespace BPGPconv
                         }
                     }
                     Form.ShowMessageBox(string.Format(Messages.LocalizedMessage09(), CompletedCount, ErrorCount),
-                                            Messages.LocalizedMessage07(), q: false);
+                                        Messages.LocalizedMessage07(), yesNo: false);
                 });
             }
         }
