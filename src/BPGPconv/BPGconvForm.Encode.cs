@@ -58,20 +58,20 @@ namespace BPGPconv {
 
 				//分解
 				var sdir = Path.GetDirectoryName(outpath);
-				var spath = Path.GetFileNameWithoutExtension(outpath);
-				var lastPath = Path.GetExtension(outpath);
+				var name = Path.GetFileNameWithoutExtension(outpath);
+				var ext = Path.GetExtension(outpath);
 
 				//先頭へ
 				if (UsePrefix) {
-					spath = PrefixText + spath;
+					name = PrefixText + name;
 				}
 				//接尾へ
 				if (UseSuffix) {
-					spath += SuffixText;
+					name += SuffixText;
 				}
 
 				//結合
-				outpath = Path.Combine(sdir, spath + lastPath);
+				outpath = Path.Combine(sdir, name + ext);
 
 			}
 

@@ -44,7 +44,7 @@ namespace BPGPconv
 
         MenuPanel menuPanel;
 
-        Color accentColor = Color.Empty;
+        Color selectedColor = Color.Empty;
         Color idleColor = Color.Gray;
         Color accentDarkColor = Color.Empty;
         Color AccentColor = Color.Empty;
@@ -208,7 +208,7 @@ namespace BPGPconv
 
             // フォームの影、選択中のカラーを登録する
             FrameColor(color);
-            this.accentColor = color;
+            this.selectedColor = color;
 
             //----------------------------
             // 各パネルのサイズ、位置を登録
