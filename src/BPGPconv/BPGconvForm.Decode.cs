@@ -147,9 +147,7 @@ namespace BPGPconv
                         using (Bitmap bitmap = new Bitmap(decodedPath))
                         {
                             EncoderParameters encoderParams = new EncoderParameters(1);
-                            // The GDI+ quality parameter takes a long, so JpegLevel is cast to
-                            // one.
-                            EncoderParameter qualityParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Config.Instance.JpegLevel);
+                            EncoderParameter qualityParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, Config.Instance.JpegLevel);
                             encoderParams.Param[0] = qualityParam;
                             ImageCodecInfo codecInfo = VXNImageUtil.GetEncoderInfo(App.ResourceLoader.LookupString(27680));
                             bitmap.Save(jpegPath, codecInfo, encoderParams);
@@ -268,8 +266,7 @@ namespace BPGPconv
                 OutputFormat = Config.Instance.ImageFormat;
                 decodeColorDepth = Config.Instance.ColorDepthForDec;
 
-                Config.SaveToType saveTo = Config.Instance.SaveTo;
-                switch (saveTo)
+                switch (SaveTo)
                 {
                     // The desktop folder name is made unique first, so earlier results are not
                     // mixed into it.

@@ -32,13 +32,8 @@ namespace BPGPconv
             /// </summary>
             public void InvokeUpdate()
             {
-                string[] files = Files;
-
-                int i = 0;
-                string file;
-                for (; i < files.Length; i++)
+                foreach (string file in Files)
                 {
-                    file = files[i];
                     Owner.ScanDroppedPath(file);
                 }
 

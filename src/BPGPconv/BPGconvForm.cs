@@ -452,8 +452,6 @@ namespace BPGPconv
         //---+---------------------------+---//
         private void RunConversion()
         {
-            Config.SaveToType saveTo = default;
-
             try
             {
                 // An empty grid returns before any UI change, so nothing has to be restored.
@@ -493,12 +491,9 @@ namespace BPGPconv
                 chromaFormat = Config.Instance.ChromaFormatForEnc;
                 colorDepth = Config.Instance.ColorDepthForEnc;
                 encoder = Config.Instance.Encoder;
-                // The switch reads this local copy; the SaveTo field set above holds the same
-                // value for later use.
-                saveTo = Config.Instance.SaveTo;
 
                 // Check exist SaveTo parameter
-                switch (saveTo)
+                switch (SaveTo)
                 {
                     case Config.SaveToType.Desktop:
                         string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
